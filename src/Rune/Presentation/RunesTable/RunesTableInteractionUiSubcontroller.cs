@@ -1,0 +1,62 @@
+using ElleLia.Core.Architecture.Data;
+using ElleLia.Core.UI.Data;
+using ElleLia.VF.Interaction.Data;
+using ElleLia.VF.Interaction.Logic;
+using ElleLia.VF.Interaction.Presentation;
+using ElleLia.VF.Rune.Logic;
+using TMPro;
+using UnityEngine;
+
+namespace ElleLia.VF.Rune.Presentation
+{
+    public class RunesTableInteractionUiSubcontroller : IInteractionSubcontroller
+    {
+        private IInteractionSceneManager _interactionSceneManager;
+        private IRunesTableObjectManager _runeTableManager;
+
+        private InteractionDefinitionSO _interactionDefinition;
+
+        private TextMeshProUGUI _lootableName;
+        private TextMeshProUGUI _inputText;
+        private TextMeshProUGUI _lootAction;
+
+        public uint InteractionUIPanelIndex => 0;
+        public uint InteractionDefinitionID => 458774;
+
+        public void Initialize(UiElement p_uiElement, ISceneContainer p_container)
+        {
+            _interactionSceneManager = p_container.GetElement<IInteractionSceneManager>();
+            InteractionsDatabaseSO interactionDatabase = p_container.Project.Databases.GetElement<InteractionsDatabaseSO>();
+            _interactionDefinition = interactionDatabase.GetElementByID( InteractionDefinitionID);
+
+            _lootableName = p_uiElement.GetReference<TextMeshProUGUI>("Object Name");
+            _inputText = p_uiElement.GetReference<TextMeshProUGUI>("Input Text");
+            _lootAction = p_uiElement.GetReference<TextMeshProUGUI>("Action Text");
+        }
+
+        public void Setup(IInteractableObjectManager p_interactable, RaycastHit p_raycastHit)
+        {
+            _runeTableManager = p_interactable as IRunesTableObjectManager;
+            if (_runeTableManager == null) return;
+
+            UpdateUI();
+
+            _runeTableManager.OnInteractableUpdate -= UpdateUI;
+            _runeTableManager.OnInteractableUpdate += UpdateUI;
+        }
+
+        public void Disable()
+        {
+            _runeTableManager.OnInteractableUpdate -= UpdateUI;
+        }
+
+        private void UpdateUI()
+        {
+            if (_runeTableManager == null) return;
+
+            _lootableName.text = _runeTableManager.InteractableName;
+            _inputText.text = _interactionSceneManager.GetInputBindingString(_interactionDefinition.Input);
+            _lootAction.text = _runeTableManager.InteractionDefinition.GetInteractionText();
+        }
+    }
+}
