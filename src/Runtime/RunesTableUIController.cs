@@ -6,7 +6,6 @@ using ElleLia.Core.Input.Logic;
 using ElleLia.Core.UI.Logic;
 using ElleLia.VF.Interaction.Logic;
 using ElleLia.VF.Items.Data;
-using ElleLia.VF.Items.Inventory.Equipment;
 using ElleLia.VF.Items.Inventory.Logic;
 using ElleLia.VF.Rune.Data;
 using ElleLia.VF.Rune.Logic;

@@ -73,6 +73,7 @@ namespace UnityEngine
         public string tag = "Untagged";
 
         public Transform transform { get; }
+        public GameObject gameObject => this;
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ElleLia.Core.Architecture.Data;
 using ElleLia.Core.UI.Data;
 using ElleLia.Helpers;
@@ -128,6 +129,9 @@ namespace ElleLia.VF.Rune.Presentation
             private readonly UiElement _container;
             private readonly GameObject _enchantPrefab;
             private RuneEnchantingUiItem _selected;
+            private ItemCategoriesGroupSO _group;
+            private IInventoryObjectManager _playerInventory;
+            private Func<Item, IComparable> _sortKey;
 
             public event Action<RuneEnchantingUiItem> OnSelectionChanged;
             public RuneEnchantingUiItem Selected => _selected;
@@ -141,6 +145,8 @@ namespace ElleLia.VF.Rune.Presentation
 
             public void Update(ItemCategoriesGroupSO p_group, IInventoryObjectManager p_playerInventory)
             {
+                _group = p_group;
+                _playerInventory = p_playerInventory;
                 _container.DestroyAllRuntimeElements();
                 foreach (Item item in GetItems(p_group, p_playerInventory))
                 {
@@ -150,7 +156,7 @@ namespace ElleLia.VF.Rune.Presentation
                     itemUi.Icon.sprite = item.Icon;
                     itemUi.Name.text = item.Name;
                     itemUi.Type.text = item.ItemCategory.LocalizedName;
-                    itemUi.Durability.text = $"{0}";
+                    itemUi.Durability.text = $"{GetDurability(item)}";
                     itemUi.Weight.text = $"{item.Weight}";
                     itemUi.Value.text = $"{item.GetValue()}";
                     itemUi.Button.onClick.AddListener(() => ClickedItemsHandler(itemUi));
@@ -160,6 +166,14 @@ namespace ElleLia.VF.Rune.Presentation
             }
 
             internal void UpdateSelectedItemEnchants() => CreateItemEnchants(_selected);
+
+            internal void Sort(Func<Item, IComparable> p_sortKey)
+            {
+                _sortKey = p_sortKey;
+                Update(_group, _playerInventory);
+            }
+
+            internal static float GetDurability(Item p_item) => p_item is IDurableItem durableItem ? durableItem.Durability : 0;
 
             private void ClickedItemsHandler(RuneEnchantingUiItem p_itemUi)
             {
@@ -181,7 +195,7 @@ namespace ElleLia.VF.Rune.Presentation
                         if (p_group.CheckCategory(itemCategory)) items.Add(stack.Item);
                     }
                 }
-                return items;
+                return _sortKey == null ? items : items.OrderBy(_sortKey).ToList();
             }
             
             private void CreateItemEnchants(RuneEnchantingUiItem p_itemUi)
@@ -317,14 +331,14 @@ namespace ElleLia.VF.Rune.Presentation
                 _buttonValue = _container.GetReference<Button>("Btn_Value");
             }
 
-            public void Activate()
+            public void Activate(Items p_items)
             {
-                _buttonName.onClick.AddListener(() => { });
-                _buttonEnchant.onClick.AddListener(() => { });
-                _buttonType.onClick.AddListener(() => { });
-                _buttonDurability.onClick.AddListener(() => { });
-                _buttonWeight.onClick.AddListener(() => { });
-                _buttonValue.onClick.AddListener(() => { });
+                _buttonName.onClick.AddListener(() => p_items.Sort(x => x.Name));
+                _buttonEnchant.onClick.AddListener(() => p_items.Sort(x => (x as IUpgradeableItem)?.UpgradesController.HasUpgrade<RuneItemUpgrade>() ?? false));
+                _buttonType.onClick.AddListener(() => p_items.Sort(x => x.ItemCategory.LocalizedName));
+                _buttonDurability.onClick.AddListener(() => p_items.Sort(x => Items.GetDurability(x)));
+                _buttonWeight.onClick.AddListener(() => p_items.Sort(x => x.Weight));
+                _buttonValue.onClick.AddListener(() => p_items.Sort(x => x.GetValue()));
             }
 
             public void Deactivate()

@@ -187,6 +187,7 @@ namespace ElleLia.VF.Rune.Presentation
                         _activeAett = aett;
                         _activeAett.Selection.SetActive(false);
                         _activeAett.Lock.SetActive(false);
+                        _activeAett.UpdateElements();
                         break;
                     }
                 }

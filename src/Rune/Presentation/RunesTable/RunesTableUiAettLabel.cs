@@ -48,6 +48,9 @@ namespace ElleLia.VF.Rune.Presentation
 
             RuneEffectSO socialEffect = _aettController.Scheme.SocialEffect;
             _settlementBonusText.text = socialEffect != null ? socialEffect.Description : "-";
+
+            _playerBonusGroup.alpha = 1;
+            _settlementBonusGroup.alpha = 1;
         }
     }
 }

@@ -1,6 +1,5 @@
 using ElleLia.VF.Production.Workbench.Data;
 using ElleLia.VF.Settlement.Logic;
-using ElleLia.VF.UI;
 using ElleLia.VF.Rune.Logic;
 using UnityEngine;
 

@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace ElleLia.VF.Rune.Logic
 {
-    internal class RunesTableInteraction : Interaction
+    internal class RunesTableInteraction : Interaction.Logic.Interaction
     {
         public RunesTableInteraction(IInteractionObjectManager p_instigator, IInteractableObjectManager p_interactable) : base(p_instigator, p_interactable)
         {

@@ -2,7 +2,6 @@ using System;
 using ElleLia.VF.Interaction.Logic;
 using ElleLia.Core.Architecture.Data;
 using ElleLia.Core.Architecture.Logic;
-using ElleLia.Core.Detection.Data;
 using ElleLia.VF.Interaction.Data;
 using ElleLia.VF.Rune.Data;
 using UnityEngine;
@@ -21,7 +20,7 @@ namespace ElleLia.VF.Rune.Logic
 
         public bool CanBeSelected => true;
         public RuneEffectsDatabaseSO EffectsDatabase => _runeEffectsDatabase;
-        public AettController[] Aetts => null;
+        public AettController[] Aetts => _runesManager.Aetts;
 
         private readonly RuneEffectsDatabaseSO _runeEffectsDatabase;
         private readonly IRunesSceneManager _runesManager;
@@ -51,7 +50,7 @@ namespace ElleLia.VF.Rune.Logic
         {
         }
 
-        public bool TryCreateInteraction(IInteractionObjectManager p_insitgator, RaycastHit p_hitData, out Interaction p_interaction)
+        public bool TryCreateInteraction(IInteractionObjectManager p_insitgator, RaycastHit p_hitData, out Interaction.Logic.Interaction p_interaction)
         {
             p_interaction = null;
 

@@ -6,7 +6,7 @@ using ElleLia.VF.Items.Data;
 using ElleLia.VF.Items.Inventory.Logic;
 using ElleLia.VF.Rune.Data;
 using ElleLia.VF.Rune.Logic;
-using ElleLia.VF.Rune.Presentation.EnchantingPresentation;
+using static ElleLia.VF.Rune.Presentation.EnchantingPresentation;
 using ElleLia.VF.Settlement.Logic;
 using ElleLia.VF.UI.Presentation;
 using UnityEngine;
@@ -42,7 +42,7 @@ namespace ElleLia.VF.Rune.Presentation
             // subpanels:
             _tabs = new Tabs(PanelReferences.PanelElements[1]);
             _sorting = new Sorting(PanelReferences.PanelElements[2]);
-            _items = new Items(PanelReferences.PanelElements[3], _runesEffectsDatabase, _enchantPrefab);
+            _items = new EnchantingPresentation.Items(PanelReferences.PanelElements[3], _runesEffectsDatabase, _enchantPrefab);
             _information = new Information(PanelReferences.PanelElements[4], _runesEffectsDatabase);
             _render = new Render(PanelReferences.PanelElements[5]);
             _runes = new Runes(PanelReferences.PanelElements[6], _aettsDatabase);
@@ -90,7 +90,7 @@ namespace ElleLia.VF.Rune.Presentation
             // refreshes:
             _ = _enchantingManager.Config;
             _runes.Activate();
-            _sorting.Activate();
+            _sorting.Activate(_items);
             _tabs.Update(_itemsSceneConfig.CategoriesGroups);
 
             // additional actions:

@@ -8,7 +8,7 @@ using ElleLia.VF.Items.Inventory.Logic;
 using ElleLia.VF.Production.Workbench.Logic;
 using ElleLia.VF.Rune.Data;
 using ElleLia.VF.Rune.Logic;
-using ElleLia.VF.Rune.Presentation.RunesCraftingPresentation;
+using static ElleLia.VF.Rune.Presentation.RunesCraftingPresentation;
 using ElleLia.VF.Settlement.Data;
 using ElleLia.VF.Settlement.Logic;
 using ElleLia.VF.UI.Presentation;

@@ -1,5 +1,4 @@
 using ElleLia.Core.Architecture.Data;
-using ElleLia.Core.Detection.Data;
 using ElleLia.Core.Statistics.Data;
 using ElleLia.Core.Save.Logic;
 using ElleLia.Core.Statistics.Logic;
