@@ -111,7 +111,7 @@ namespace UnityEngine
 
         internal GameObject CloneHierarchy(Dictionary<Object, Object> p_map)
         {
-            var clone = new GameObject(name) { layer = layer, tag = tag, _activeSelf = _activeSelf };
+            var clone = new GameObject(name, transform.GetType()) { layer = layer, tag = tag, _activeSelf = _activeSelf };
             p_map[this] = clone;
             foreach (Component component in _components)
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using ElleLia.Core.Architecture.Data;
+using ElleLia.Core.Save.Logic;
 using UnityEngine;
 using UnityEngine.Localization;
 
@@ -117,5 +118,33 @@ namespace ElleLia.VF.Items.Data
             var inventory = p_user.GetElement<Inventory.Logic.IInventoryObjectManager>(false);
             return inventory != null && inventory.Remove(this, 1);
         }
+    }
+
+    /// <summary>
+    /// A plain stackable item: a crafting material. It has no state of its own to save.
+    /// </summary>
+    public class ResourceItem : Item
+    {
+        public ResourceItem(UlongID p_id, Guid p_guid, ItemData p_data) : base(p_id, p_guid, p_data)
+        {
+        }
+
+        protected override void OnSave(ISaveRegisterController p_register)
+        {
+        }
+
+        protected override void OnLoad(ILoadRegisterController p_register)
+        {
+        }
+    }
+
+    public class ResourceSchemeSO : ItemSchemeSO
+    {
+        [SerializeField]
+        private ItemData _data = new ItemData();
+
+        public override ItemData Data => _data;
+
+        protected override Item CreateItem(UlongID p_id, Guid p_guid) => new ResourceItem(p_id, p_guid, _data);
     }
 }
