@@ -23,8 +23,8 @@ namespace Example
         {
             foreach (var aett in p_scene.RunesManager.Aetts)
             {
-                var attached = aett.Scheme.Runes.Where(aett.HasRuneAttached).Select(x => x.name);
-                Line($"{aett.Scheme.Name}: {(aett.IsLocked ? "locked" : "unlocked")}{(aett.IsCompleted ? ", complete" : "")}; attached: {string.Join(", ", attached)}");
+                var runes = aett.Scheme.Runes.Select(x => x.name + Marks((aett.HasRuneAttached(x), "attached")));
+                Line($"{aett.Scheme.Name}: {(aett.IsLocked ? "locked" : "unlocked")}{(aett.IsCompleted ? ", complete" : "")}; runes: {string.Join(", ", runes)}");
             }
         }
 

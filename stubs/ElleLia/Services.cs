@@ -99,7 +99,6 @@ namespace ElleLia.Core.Statistics.Logic
 {
     public interface IStatistic
     {
-        UlongID ID { get; }
         float Value { get; }
 
         void AddModifier(StatisticModifier p_modifier);
