@@ -1,7 +1,6 @@
 // The host's part: starts the Runes scene and plays each job as a player would, printing what the screen shows.
 using System;
 using System.Linq;
-using ElleLia.Core.Architecture.Data;
 using ElleLia.VF.Items.Data;
 using ElleLia.VF.Rune.Data;
 using ElleLia.VF.Rune.Logic;
@@ -115,7 +114,7 @@ namespace Example
 
         private static void UseScroll(RunesScene p_scene, string p_scroll)
         {
-            var scroll = (ScrollItem)p_scene.Inventory.GetStack(new UlongID(p_scene.Items[p_scroll].ElementID.Value, 0), "").Item;
+            var scroll = (ScrollItem)p_scene.Held(p_scroll);
             string rune = scroll.UsableData is ScrollData data ? data.UnlockRune.name : "";
             bool used = scroll.Use(p_scene.Player);
             Line($"{p_scroll}: Use returned {used}; {rune} unlocked: {p_scene.RunesManager.IsRuneUnlocked(p_scene.Rune(rune))}; " +
@@ -214,7 +213,7 @@ namespace Example
             Click(runes[8]);
             Click(Find(panel, "Buttons"), "Btn_Enchant");
             Frames(1);
-            var axe = (IUpgradeableItem)p_scene.Inventory.ItemStacksLookup.Values.SelectMany(x => x.Values).First(x => x.Item.Name == "Iron Axe").Item;
+            var axe = (IUpgradeableItem)p_scene.Held("Iron Axe");
             Line($"Iron Axe upgrades: {axe.UpgradesController.Upgrades.Count}; Hagalaz in inventory: {p_scene.Count("Hagalaz")}");
 
             Step("Equip the Iron Axe: its upgrade activates on the player, then deactivates");
@@ -270,7 +269,7 @@ namespace Example
             p_scene.Interaction.Interact();
             Click(p_scene.CraftingPanel, "Rune_Uruz");
             Craft(p_scene);
-            Item uruz = p_scene.Inventory.GetStack(new UlongID(p_scene.Rune("Uruz").ElementID.Value, 0), "").Item;
+            Item uruz = p_scene.Held("Uruz");
             Line($"crafted Uruz value: {uruz.GetValue()} (data value {uruz.Data.Value})");
             p_scene.Input.PressClosePanel();
 
@@ -310,7 +309,7 @@ namespace Example
             Inventory(scene);
             Statistics(scene);
 
-            var axe = (IUpgradeableItem)scene.Inventory.ItemStacksLookup.Values.SelectMany(x => x.Values).First(x => x.Item.Name == "Iron Axe").Item;
+            var axe = (IUpgradeableItem)scene.Held("Iron Axe");
             var upgrade = axe.UpgradesController.GetUpgrade<RuneItemUpgrade>();
             Line($"Iron Axe: enchanted with {scene.Runes.First(x => x.ElementID == upgrade.RuneId).name}");
             upgrade.Activate(scene.Player);

@@ -141,6 +141,11 @@ namespace Example
 
         public int Count(string p_item) => Inventory.GetItemAmount(Items[p_item]);
 
+        /// <summary>
+        /// The item of that name in the player's inventory.
+        /// </summary>
+        public Item Held(string p_item) => Inventory.ItemStacksLookup.Values.SelectMany(x => x.Values).First(x => x.Item.Name == p_item).Item;
+
         public void Dispose()
         {
             Scene.Dispose();

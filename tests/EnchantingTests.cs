@@ -13,7 +13,7 @@ namespace Tests
 {
     public class EnchantingTests : SceneTest
     {
-        private IUpgradeableItem Axe => (IUpgradeableItem)Scene.Inventory.ItemStacksLookup.Values.SelectMany(x => x.Values).First(x => x.Item.Name == "Iron Axe").Item;
+        private IUpgradeableItem Axe => (IUpgradeableItem)Scene.Held("Iron Axe");
         private UiElement Element(string p_name) => Find<UiElement>(Scene.EnchantingPanel, p_name);
         private string[] ItemNames => Element("Items").RuntimeElements.Select(x => x.GetComponent<RuneEnchantingUiItem>().Name.text).ToArray();
 

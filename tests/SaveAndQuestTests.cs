@@ -48,7 +48,7 @@ namespace Tests
             Assert.Equal(116, Scene.Statistic(RunesScene.Health), 3);
             Assert.Equal(0, Scene.Count("Uruz"));
 
-            var axe = (IUpgradeableItem)Scene.Inventory.ItemStacksLookup.Values.SelectMany(x => x.Values).First(x => x.Item.Name == "Iron Axe").Item;
+            var axe = (IUpgradeableItem)Scene.Held("Iron Axe");
             var upgrade = axe.UpgradesController.GetUpgrade<RuneStatisticItemUpgrade>();
             Assert.Equal(Scene.Rune("Fehu").ElementID, upgrade.RuneId);
             upgrade.Activate(Scene.Player);
@@ -94,7 +94,7 @@ namespace Tests
             Click(Scene.CraftingPanel, "Btn_Craft");
             Frames(4);
 
-            Item rune = Scene.Inventory.ItemStacksLookup.Values.SelectMany(x => x.Values).First(x => x.Item.Name == "Hagalaz").Item;
+            Item rune = Scene.Held("Hagalaz");
             Assert.Equal(15f, rune.GetValue(), 3);
         }
 

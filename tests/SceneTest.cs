@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using ElleLia.Core.Architecture.Data;
 using ElleLia.VF.Interaction.Logic;
 using ElleLia.VF.Rune.Data;
 using Example;
@@ -39,7 +38,7 @@ namespace Tests
         }
 
         protected bool ReadScroll(string p_rune) =>
-            ((ScrollItem)Scene.Inventory.GetStack(new UlongID(Scene.Items[$"Scroll of {p_rune}"].ElementID.Value, 0), "").Item).Use(Scene.Player);
+            ((ScrollItem)Scene.Held($"Scroll of {p_rune}")).Use(Scene.Player);
 
         protected void Attach(string p_rune)
         {

@@ -302,12 +302,7 @@ namespace ElleLia.VF.Rune.Presentation
                 return damage;
             }
 
-            private float GetDurability()
-            {
-                IDurableItem durableItem = _item as IDurableItem;
-                if (durableItem == null) return 0;
-                return durableItem.Durability;
-            }
+            private float GetDurability() => Items.GetDurability(_item);
         }
 
         public class Sorting
