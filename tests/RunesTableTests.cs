@@ -70,6 +70,20 @@ namespace Tests
         }
 
         [Fact]
+        public void A_complete_aett_shows_its_label_when_the_table_is_used_again()
+        {
+            Use(Scene.Table);
+            foreach (string rune in RunesScene.RuneNames[0]) Attach(rune);
+            Click(Scene.TablePanel, "Btn_Exit");
+
+            Use(Scene.Table);
+            GameObject label = Find(Scene.TablePanel, "Label_0");
+            Assert.Equal(1, Alpha(label, "Player_Bonus"));
+            Assert.Equal(1, Alpha(label, "Settlement_Bonus"));
+            Assert.Equal("+10% Carry Weight (settlement)", Find<TextMeshProUGUI>(Find(label, "Settlement_Bonus"), "Text").text);
+        }
+
+        [Fact]
         public void Confirm_is_refused_with_no_rune_selected_or_a_rune_the_player_lacks()
         {
             Use(Scene.Table);

@@ -115,7 +115,8 @@ namespace ElleLia.VF.Rune.Presentation
                 foreach (var x in _labels)
                 {
                     x.Activate(_runesManager);
-                    x.AettDeplateHandler(null);
+                    if (x.CurrentAettController.IsCompleted) x.AettReplenishHandler(x.CurrentAettController);
+                    else x.AettDeplateHandler(null);
                 }
 
                 foreach (var aett in _aetts)
