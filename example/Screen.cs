@@ -67,7 +67,8 @@ namespace Example
             {
                 var runes = aett.GetComponentsInChildren<RunesCraftingUiRune>().Select(x => x.Scheme.name +
                     Marks((Find(x.gameObject, "Lock").activeSelf, "lock"), (Find(x.gameObject, "Selection").activeSelf, "selected")));
-                Line($"  {Text(aett.gameObject, "Name")}{Marks((Enumerable.Range(0, aett.transform.childCount).Select(aett.transform.GetChild).First(x => x.name == "Lock").gameObject.activeSelf, "aett locked"))}: {string.Join(", ", runes)}");
+                GameObject aettLock = Enumerable.Range(0, aett.transform.childCount).Select(aett.transform.GetChild).First(x => x.name == "Lock").gameObject;
+                Line($"  {Text(aett.gameObject, "Name")}{Marks((aettLock.activeSelf, "aett locked"))}: {string.Join(", ", runes)}");
             }
 
             GameObject tooltip = Find(panel, "Tooltip");
