@@ -1,6 +1,7 @@
 using System.Linq;
 using ElleLia.Core.UI.Data;
 using ElleLia.VF.Items.Data;
+using ElleLia.VF.Items.Inventory.Equipment.Data;
 using ElleLia.VF.Rune.Data;
 using ElleLia.VF.Rune.Presentation;
 using Example;
@@ -66,6 +67,20 @@ namespace Tests
 
             Assert.Empty(Axe.UpgradesController.Upgrades);
             Assert.False(Scene.Enchanting.IsProcessing);
+        }
+
+        [Fact]
+        public void An_item_without_a_model_leaves_the_render_empty()
+        {
+            Set(((IEquippableItem)Scene.Held("Iron Axe")).EquippableData, ("_prefab", null));
+            Transform holder = Find(Scene.EnchantingPanel, "Render Holder").transform;
+
+            Assert.True(Use(Scene.Enchanting));
+            Assert.Equal(0, holder.childCount);
+            Click(Element("Items").RuntimeElements[1]);
+            Assert.Equal("Steel Pickaxe Model", holder.GetChild(0).name);
+            Click(Element("Items").RuntimeElements[0]);
+            Assert.Equal(0, holder.childCount);
         }
 
         [Fact]

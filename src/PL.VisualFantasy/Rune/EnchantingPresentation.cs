@@ -392,6 +392,7 @@ namespace ElleLia.VF.Rune.Presentation
                 IEquippableItem equippable = p_item as IEquippableItem;
                 GameObject prefab = equippable?.EquippableData.GetPrefab(UnityEngine.Analytics.Gender.Unknown, false);
                 CreateRenderObject(prefab);
+                if (_renderObject == null) return;
                 _renderObject.transform.localPosition = new Vector3(0f, 0f, 0.75f);
                 _renderObject.transform.localRotation = Quaternion.identity;
             }
@@ -399,6 +400,7 @@ namespace ElleLia.VF.Rune.Presentation
             private void CreateRenderObject(GameObject p_prefab)
             {
                 if (_renderObject != null) UnityEngine.Object.Destroy(_renderObject);
+                _renderObject = null;
                 if (p_prefab == null) return;
                 _renderObject = UnityEngine.Object.Instantiate(p_prefab, _renderHolder);
                 _renderObject.transform.localPosition = Vector3.zero;

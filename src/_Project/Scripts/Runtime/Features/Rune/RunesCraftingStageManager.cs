@@ -71,8 +71,8 @@ namespace ElleLia.VF.Rune.Logic
             {
                 var inventoryManager = User.Container.GetElement<IInventoryObjectManager>(true);
 
-                RemoveMaterialsFromInventory(inventoryManager, _activeScheme.NeededMaterials);
-                AddItemToInventory(inventoryManager, _activeScheme);
+                if (AddItemToInventory(inventoryManager, _activeScheme))
+                    RemoveMaterialsFromInventory(inventoryManager, _activeScheme.NeededMaterials);
 
                 ExitProcess();
                 _activeScheme = null;

@@ -71,7 +71,7 @@ namespace ElleLia.VF.Interaction.Presentation
 
     public class InteractionPanelControllerSchemeSO : PanelControllerSchemeSO
     {
-        [SerializeField]
+        [SerializeReference]
         private IInteractionSubcontroller[] _subcontrollers;
 
         public override PanelController CreatePanelController(ref PanelControllerBaseData p_baseData) =>
