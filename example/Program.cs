@@ -45,7 +45,7 @@ namespace Example
 
         private static void PlayRunesTablePrompt(RunesScene p_scene)
         {
-            Title("Job 2: the runes table's prompt");
+            Title("The runes table's prompt");
             Step("Look at the runes table");
             p_scene.Interaction.LookAt(p_scene.Table, new RaycastHit());
             Prompt(p_scene);
@@ -60,7 +60,7 @@ namespace Example
             void ClickRune(string p_rune) => Click(panel, $"Rune_{p_rune}");
             void Confirm() => Click(panel, "Btn_Confirm");
 
-            Title("Job 1: attach runes at the runes table");
+            Title("Attach runes at the runes table");
             Step("Interact with the table");
             p_scene.Interaction.LookAt(p_scene.Table, new RaycastHit());
             p_scene.Interaction.Interact();
@@ -123,7 +123,7 @@ namespace Example
 
         private static void PlayScrolls(RunesScene p_scene)
         {
-            Title("Job 3: scrolls unlock runes");
+            Title("Scrolls unlock runes");
             Step("Read the Scroll of Fehu and the Scroll of Hagalaz");
             UseScroll(p_scene, "Scroll of Fehu");
             UseScroll(p_scene, "Scroll of Hagalaz");
@@ -146,7 +146,7 @@ namespace Example
         private static void PlayRuneCrafting(RunesScene p_scene)
         {
             GameObject panel = p_scene.CraftingPanel;
-            Title("Job 4: rune crafting");
+            Title("Rune crafting");
             Step("Interact with the bench");
             p_scene.Interaction.LookAt(p_scene.Bench, new RaycastHit());
             p_scene.Interaction.Interact();
@@ -183,7 +183,7 @@ namespace Example
         private static void PlayEnchanting(RunesScene p_scene)
         {
             GameObject panel = p_scene.EnchantingPanel;
-            Title("Job 5: enchanting");
+            Title("Enchanting");
             Step("Interact with the enchanting table");
             p_scene.Interaction.LookAt(p_scene.Enchanting, new RaycastHit());
             p_scene.Interaction.Interact();
@@ -242,7 +242,7 @@ namespace Example
 
         private static void PlayAettQuestNode(RunesScene p_scene, out RuneAettQuestNode p_heimdallNode)
         {
-            Title("Job 7: aett quest node");
+            Title("Aett quest node");
             Step("Enable a node on Freyr's Aett, which is complete");
             QuestNode(p_scene, 0).Disable(p_scene.Player);
             Step("Enable a node on Heimdall's Aett, which is not: nothing yet");
@@ -252,7 +252,7 @@ namespace Example
 
         private static void PlayManagerCalls(RunesScene p_scene)
         {
-            Title("Job 8: the runes manager's and the table's calls");
+            Title("The runes manager's and the table's calls");
             Step("FillAett(1): Heimdall's Aett completes");
             p_scene.RunesManager.FillAett(1);
             Aetts(p_scene);
@@ -295,7 +295,7 @@ namespace Example
 
         private static void PlaySaveAndLoad(RunesScene p_scene)
         {
-            Title("Job 6: save and load");
+            Title("Save and load");
             Step($"Save to {SAVE_PATH}");
             p_scene.Save.Save();
             p_scene.Dispose();
