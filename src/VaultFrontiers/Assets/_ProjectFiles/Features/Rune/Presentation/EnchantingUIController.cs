@@ -88,7 +88,6 @@ namespace ElleLia.VF.Rune.Presentation
             _runes.OnHasRune += HasRune;
 
             // refreshes:
-            _ = _enchantingManager.Config;
             _runes.Activate();
             _sorting.Activate(_items);
             _tabs.Update(_itemsSceneConfig.CategoriesGroups);

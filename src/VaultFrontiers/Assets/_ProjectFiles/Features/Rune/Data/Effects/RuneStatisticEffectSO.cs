@@ -50,14 +50,7 @@ namespace ElleLia.VF.Rune.Data
             var statisticManager = p_playerContainer.GetElement<IStatisticsObjectManager>(true);
             var id = new UlongID(_statisticReference.ReferenceID);
 
-            var statistic = statisticManager.GetStatistic(id, false);
-
-            if (statistic == null)
-            {
-                return null;
-            }
-
-            return statistic;
+            return statisticManager.GetStatistic(id, false);
         }
     }
 }

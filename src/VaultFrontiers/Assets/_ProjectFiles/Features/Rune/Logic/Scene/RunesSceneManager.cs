@@ -39,9 +39,9 @@ namespace ElleLia.VF.Rune.Logic
         {
             _saveReference = p_saveReference;
             
-            _aettsDatabase = (RunesAettsDatabaseSO)Container.Project.Databases.GetElement<RunesAettsDatabaseSO>(true);
+            _aettsDatabase = Container.Project.Databases.GetElement<RunesAettsDatabaseSO>(true);
             _runeEffectsDatabase =
-                (RuneEffectsDatabaseSO)Container.Project.Databases.GetElement<RuneEffectsDatabaseSO>(true);
+                Container.Project.Databases.GetElement<RuneEffectsDatabaseSO>(true);
 
             _aettsControllers = new AettController[_aettsDatabase.Elements.Length];
 
@@ -224,7 +224,7 @@ namespace ElleLia.VF.Rune.Logic
         {
             UintID[] unlockedRunesIDs = p_register.GetValue<UintID[]>(0);
             var attachedRunes = p_register.GetValue<Dictionary<UintID, UintID[]>>(1);
-            var database = (ItemsDatabaseSO)Container.Project.Databases.GetElement<ItemsDatabaseSO>(true);
+            var database = Container.Project.Databases.GetElement<ItemsDatabaseSO>(true);
             
             foreach (UintID runeId in unlockedRunesIDs)
             {
