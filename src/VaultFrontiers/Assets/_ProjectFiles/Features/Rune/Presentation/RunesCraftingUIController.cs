@@ -340,7 +340,7 @@ namespace ElleLia.VF.Rune.Presentation
         private bool CheckMaterialsAvailability(WorkStationItemSchemeSO p_scheme)
         {
             // startup:
-            bool availility = true;
+            bool availability = true;
 
             // prepare availabilities:
             for (int i = 0; i < p_scheme.NeededMaterials.Length; i++)
@@ -348,13 +348,13 @@ namespace ElleLia.VF.Rune.Presentation
                 int value = p_scheme.NeededMaterials[i].ItemReference.GetAmount();
                 if (GetItemAmount(p_scheme.NeededMaterials[i].ItemReference.ItemScheme) < value)
                 {
-                    availility = false;
+                    availability = false;
                     break;
                 }
             }
 
             // return:
-            return availility;
+            return availability;
         }
     }
 }

@@ -81,18 +81,18 @@ namespace ElleLia.VF.Settlement.Logic
 
         public void AssignToInteraction() => OnInteractableUpdate?.Invoke();
 
-        public bool TryCreateInteraction(IInteractionObjectManager p_insitgator, RaycastHit p_hitData, out Interaction.Logic.Interaction p_interaction)
+        public bool TryCreateInteraction(IInteractionObjectManager p_instigator, RaycastHit p_hitData, out Interaction.Logic.Interaction p_interaction)
         {
             p_interaction = null;
 
-            var user = p_insitgator.Container.GetElement<IWorkStationUserObjectManager>(false);
+            var user = p_instigator.Container.GetElement<IWorkStationUserObjectManager>(false);
             if (_interaction != null || user == null) return false;
 
             var parameters = new WorkStationStartingParameters(user);
             if (OnStarting != null && !OnStarting.GetInvocationList().All(x => ((BoolDelegate<WorkStationStartingParameters>)x)(parameters)))
                 return false;
 
-            _interaction = p_interaction = new Interaction.Logic.Interaction(p_insitgator, this);
+            _interaction = p_interaction = new Interaction.Logic.Interaction(p_instigator, this);
             User = user;
             User.EnterStage(this);
 

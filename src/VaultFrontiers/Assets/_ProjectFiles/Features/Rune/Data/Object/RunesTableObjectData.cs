@@ -54,12 +54,12 @@ namespace ElleLia.VF.Rune.Data
         public GameObject GetRuneObject(UintID p_runeID)
         {
             // iterate all references:
-            foreach (RuneReference p_reference in _runesReferences)
+            foreach (RuneReference reference in _runesReferences)
             {
                 // return matching object:
-                if (p_reference.Rune.ElementID == p_runeID)
+                if (reference.Rune.ElementID == p_runeID)
                 {
-                    return p_reference.RuneObject;
+                    return reference.RuneObject;
                 }
             }
 

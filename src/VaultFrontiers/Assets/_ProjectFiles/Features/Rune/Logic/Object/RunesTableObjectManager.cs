@@ -50,7 +50,7 @@ namespace ElleLia.VF.Rune.Logic
         {
         }
 
-        public bool TryCreateInteraction(IInteractionObjectManager p_insitgator, RaycastHit p_hitData, out Interaction.Logic.Interaction p_interaction)
+        public bool TryCreateInteraction(IInteractionObjectManager p_instigator, RaycastHit p_hitData, out Interaction.Logic.Interaction p_interaction)
         {
             p_interaction = null;
 
@@ -59,7 +59,7 @@ namespace ElleLia.VF.Rune.Logic
                 return false;
             }
 
-            _interaction = new RunesTableInteraction(p_insitgator, this);
+            _interaction = new RunesTableInteraction(p_instigator, this);
             p_interaction = _interaction;
 
             return true;

@@ -378,7 +378,7 @@ namespace ElleLia.VF.Rune.Presentation
 
             internal IntDelegate<UlongID> OnGetItemAmount;
 
-            private static readonly int _layerMask =  LayerMask.NameToLayer("UI");
+            private static readonly int _uiLayer =  LayerMask.NameToLayer("UI");
 
             public Render(UiElement p_uiElement)
             {
@@ -405,7 +405,7 @@ namespace ElleLia.VF.Rune.Presentation
                 _renderObject = UnityEngine.Object.Instantiate(p_prefab, _renderHolder);
                 _renderObject.transform.localPosition = Vector3.zero;
                 _renderObject.transform.localRotation = Quaternion.identity;
-                ChangeRenderObjectLayer(_layerMask);
+                ChangeRenderObjectLayer(_uiLayer);
                 _renderObject.SetActive(true);
             }
             

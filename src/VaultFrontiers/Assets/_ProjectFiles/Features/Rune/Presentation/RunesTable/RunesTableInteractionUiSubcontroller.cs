@@ -16,9 +16,9 @@ namespace ElleLia.VF.Rune.Presentation
 
         private InteractionDefinitionSO _interactionDefinition;
 
-        private TextMeshProUGUI _lootableName;
+        private TextMeshProUGUI _objectName;
         private TextMeshProUGUI _inputText;
-        private TextMeshProUGUI _lootAction;
+        private TextMeshProUGUI _actionText;
 
         public uint InteractionUIPanelIndex => 0;
         public uint InteractionDefinitionID => 458774;
@@ -29,9 +29,9 @@ namespace ElleLia.VF.Rune.Presentation
             InteractionsDatabaseSO interactionDatabase = p_container.Project.Databases.GetElement<InteractionsDatabaseSO>();
             _interactionDefinition = interactionDatabase.GetElementByID( InteractionDefinitionID);
 
-            _lootableName = p_uiElement.GetReference<TextMeshProUGUI>("Object Name");
+            _objectName = p_uiElement.GetReference<TextMeshProUGUI>("Object Name");
             _inputText = p_uiElement.GetReference<TextMeshProUGUI>("Input Text");
-            _lootAction = p_uiElement.GetReference<TextMeshProUGUI>("Action Text");
+            _actionText = p_uiElement.GetReference<TextMeshProUGUI>("Action Text");
         }
 
         public void Setup(IInteractableObjectManager p_interactable, RaycastHit p_raycastHit)
@@ -54,9 +54,9 @@ namespace ElleLia.VF.Rune.Presentation
         {
             if (_runeTableManager == null) return;
 
-            _lootableName.text = _runeTableManager.InteractableName;
+            _objectName.text = _runeTableManager.InteractableName;
             _inputText.text = _interactionSceneManager.GetInputBindingString(_interactionDefinition.Input);
-            _lootAction.text = _runeTableManager.InteractionDefinition.GetInteractionText();
+            _actionText.text = _runeTableManager.InteractionDefinition.GetInteractionText();
         }
     }
 }

@@ -94,12 +94,12 @@ namespace ElleLia.VF.Rune.Presentation
 
             public void Initialize()
             {
-                foreach (var x in _aetts) x.Initialize(_countRuneFunc);
+                foreach (var aett in _aetts) aett.Initialize(_countRuneFunc);
             }
 
             public void Dispose()
             {
-                foreach (var x in _aetts) x.Dispose();
+                foreach (var aett in _aetts) aett.Dispose();
             }
 
             public void Activate(IRunesSceneManager p_runesManager, Func<RuneSchemeSO, bool> p_hasRuneFunc,
@@ -112,11 +112,11 @@ namespace ElleLia.VF.Rune.Presentation
 
                 _runeInfo.Close();
 
-                foreach (var x in _labels)
+                foreach (var label in _labels)
                 {
-                    x.Activate(_runesManager);
-                    if (x.CurrentAettController.IsCompleted) x.AettReplenishHandler(x.CurrentAettController);
-                    else x.AettDeplateHandler(null);
+                    label.Activate(_runesManager);
+                    if (label.CurrentAettController.IsCompleted) label.AettReplenishHandler(label.CurrentAettController);
+                    else label.AettDepleteHandler(null);
                 }
 
                 foreach (var aett in _aetts)
@@ -156,13 +156,13 @@ namespace ElleLia.VF.Rune.Presentation
 
             public void Deactivate()
             {
-                foreach (var x in _labels) x.Deactivate();
+                foreach (var label in _labels) label.Deactivate();
 
-                foreach (var x in _aetts)
+                foreach (var aett in _aetts)
                 {
-                    x.Deactivate();
-                    x.OnAettRuneSelected -= RuneSelectedHandler;
-                    x.OnAettRuneDeselected -= RuneDeselectedHandler;
+                    aett.Deactivate();
+                    aett.OnAettRuneSelected -= RuneSelectedHandler;
+                    aett.OnAettRuneDeselected -= RuneDeselectedHandler;
                 }
 
                 if (_runesManager != null)

@@ -36,9 +36,9 @@ namespace ElleLia.VF.Rune.Presentation
         public event Action<RunesTableUIAett, RunesTableUIRune> OnAettRuneSelected;
         public event Action<RunesTableUIAett, bool> OnAettRuneDeselected;
 
-        internal void Initialize(Func<RuneSchemeSO, int> p_hasRuneFunc)
+        internal void Initialize(Func<RuneSchemeSO, int> p_countRuneFunc)
         {
-            _countRuneFunc = p_hasRuneFunc;
+            _countRuneFunc = p_countRuneFunc;
 
             foreach (var rune in _runes) rune.OnClicked += RuneClickedHandler;
         }
@@ -77,11 +77,11 @@ namespace ElleLia.VF.Rune.Presentation
                 OnAettRuneDeselected?.Invoke(this, false);
             }
 
-            foreach (var t in _runes)
+            foreach (var rune in _runes)
             {
-                var hasRune = _aettController.HasRuneAttached(t.Scheme);
-                t.IsFinished = hasRune;
-                t.UpdateValues(hasRune, _aettController.IsLocked, _countRuneFunc.Invoke(t.Scheme));
+                var hasRune = _aettController.HasRuneAttached(rune.Scheme);
+                rune.IsFinished = hasRune;
+                rune.UpdateValues(hasRune, _aettController.IsLocked, _countRuneFunc.Invoke(rune.Scheme));
             }
         }
 

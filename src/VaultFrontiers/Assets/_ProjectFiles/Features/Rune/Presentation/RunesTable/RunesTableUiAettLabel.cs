@@ -23,7 +23,7 @@ namespace ElleLia.VF.Rune.Presentation
         {
             _aettController = p_runesManager.GetAettController(_aettScheme);
             _aettController.OnAettReplenish += AettReplenishHandler;
-            _aettController.OnAettDeplete += AettDeplateHandler;
+            _aettController.OnAettDeplete += AettDepleteHandler;
         }
 
         internal void Deactivate()
@@ -31,17 +31,17 @@ namespace ElleLia.VF.Rune.Presentation
             if (_aettController != null)
             {
                 _aettController.OnAettReplenish -= AettReplenishHandler;
-                _aettController.OnAettDeplete -= AettDeplateHandler;
+                _aettController.OnAettDeplete -= AettDepleteHandler;
             }
         }
 
-        internal void AettDeplateHandler(AettController x)
+        internal void AettDepleteHandler(AettController p_aettController)
         {
             _playerBonusGroup.alpha = 0;
             _settlementBonusGroup.alpha = 0;
         }
 
-        internal void AettReplenishHandler(AettController x)
+        internal void AettReplenishHandler(AettController p_aettController)
         {
             RuneEffectSO playerEffect = _aettController.Scheme.IndividualEffect;
             _playerBonusText.text = playerEffect != null ? playerEffect.Description : "-";
