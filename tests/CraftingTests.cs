@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ElleLia.Core.Architecture.Data;
 using ElleLia.VF.Production.Workbench.Logic;
 using TMPro;
 using UnityEngine;
@@ -31,6 +32,11 @@ namespace Tests
             Assert.True(Find(Scene.CraftingBench.gameObject, "Shelf_Fehu").activeSelf);
 
             Assert.False(ReadScroll("Fehu"));
+
+            // a scene without a runes manager keeps the scroll
+            new SceneContainer(Scene.Scene.Project).AddObject(Scene.Player);
+            Assert.False(ReadScroll("Hagalaz"));
+            Assert.Equal(1, Scene.Count("Scroll of Hagalaz"));
         }
 
         [Fact]

@@ -25,6 +25,11 @@ namespace ElleLia.VF.Rune.Data
 
         public override bool Use(IObjectContainer p_user, bool p_ignoreChecking = false)
         {
+            var runesManager = p_user.Scene.GetElement<IRunesSceneManager>(false);
+
+            if (runesManager == null)
+                return false;
+
             Bounded = false;
 
             if (base.Use(p_user, p_ignoreChecking) == false)
@@ -32,11 +37,6 @@ namespace ElleLia.VF.Rune.Data
                 Bounded = true;
                 return false;
             }
-
-            var runesManager = p_user.Scene.GetElement<IRunesSceneManager>(false);
-
-            if (runesManager == null)
-                return false;
 
             _scrollData.UseEvent?.Post(p_user.GameObject);
 
