@@ -85,6 +85,7 @@ namespace ElleLia.VF.Rune.Logic
             OnAettReplenish = null;
             OnAettDeplete = null;
             OnLockChanged = null;
+            OnFullyUnlocked = null;
         }
 
         /// <summary>
